@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace MyPageEditor
+{
+    /// <summary>
+    /// Application subclass; WPF starts the desktop tool through this type.
+    /// </summary>
+    public class App : Application
+    {
+    }
+}
