@@ -5,7 +5,7 @@ namespace MyPageEditor
     /// <summary>
     /// Application subclass; WPF starts the desktop tool through this type.
     /// </summary>
-    public class App : Application
+    public partial class App : Application
     {
     }
 }

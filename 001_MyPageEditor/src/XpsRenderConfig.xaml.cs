@@ -1,4 +1,3 @@
-using MyPageEditor.Properties;
 using System.Windows;
 
 namespace MyPageEditor
