@@ -41,6 +41,9 @@ namespace MyPageEditor
 
             // ページリスト使用開始
             PageItemCollection = (PageListItemCollection)((ObjectDataProvider)this.Resources["PageItemCollection"]).Data;
+            // ページがある間だけ目次追加ボタンを表示（追加・削除では IsDataIn、Clear では Count が通知される）
+            ((INotifyPropertyChanged)PageItemCollection).PropertyChanged += (s, e) =>
+                AddContentsPage.Visibility = PageItemCollection.IsDataIn ? Visibility.Visible : Visibility.Hidden;
 
             // OpenFileDialog
             _OpenDlg = new System.Windows.Forms.OpenFileDialog();
@@ -64,8 +67,8 @@ namespace MyPageEditor
             radioButtonL.IsChecked = true;
             sizeModePer.IsChecked = true;
             _sizeModePixel = false;
-            // The constructor starts the background as black, while a new book starts as white.
-            bookBgColor.SelectedColor = Colors.Black;
+            // The background starts as white, as a new book does.
+            bookBgColor.SelectedColor = Colors.White;
 
             // ページ編集フォーム非表示
             EditPageTab.Visibility = Visibility.Hidden;
@@ -724,6 +727,13 @@ namespace MyPageEditor
                 ButtonDown.IsEnabled = true;
                 ButtonBottom.IsEnabled = true;
                 ButtonDelete.IsEnabled = true;
+                // ページ編集フォームに選択ページの設定を表示
+                PageTitle.Text = record.PageTitle;
+                CheckMokuji.IsChecked = record.OnMokuji;
+                HAlign.SelectedIndex = (int)record.HAlign;
+                VAlign.SelectedIndex = (int)record.VAlign;
+                PageBgColor.SelectedColor = record.BackColor;
+                EditPageTab.Visibility = Visibility.Visible;
             }
             else
             {
@@ -736,6 +746,7 @@ namespace MyPageEditor
                 ButtonDown.IsEnabled = false;
                 ButtonBottom.IsEnabled = false;
                 ButtonDelete.IsEnabled = false;
+                EditPageTab.Visibility = Visibility.Hidden;
             }
         }
 

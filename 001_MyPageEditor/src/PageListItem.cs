@@ -598,6 +598,7 @@ namespace MyPageEditor
                   // settings.
                   if (pagedocs.Count() == 0)
                   {
+                      getFromZip.Close();
                       return;
                   }
 
@@ -633,16 +634,13 @@ namespace MyPageEditor
                     item.PageTitle = ui.Title;
                     item.PageNo = this.Count;
 
-                    // A contents page from the archive is never added; for other pages the stored
-                    // alignment, colour and OnMokuji values are replaced with fixed defaults.
-                    if (item.PageType != PageListItemType.MOKUJI)
-                    {
-                        item.HAlign = PageHorizontalAlignment.Inside;
-                        item.VAlign = VerticalAlignment.Center;
-                        item.BackColor = System.Windows.Media.Colors.White;
-                        item.OnMokuji = false;
-                        this.Add(item);
-                    }
+                    // Every page, the contents page included, keeps its stored alignment, colour
+                    // and OnMokuji values.
+                    item.HAlign = (PageHorizontalAlignment)ui.HAlign;
+                    item.VAlign = (VerticalAlignment)ui.VAlign;
+                    item.BackColor = ui.BackColor;
+                    item.OnMokuji = ui.OnMokuji;
+                    this.Add(item);
                 }
 
                 var books = doc.Descendants("BookSettings").Select(
