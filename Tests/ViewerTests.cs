@@ -113,6 +113,36 @@ namespace Tests
         }
 
         [Fact]
+        public void ZoomBookIsOnTheMainBooksSheetAfterEachTurn()
+        {
+            ZoomPage zoom = Viewer.Start();
+            BookStyleControl book = Viewer.Find<BookStyleControl>(zoom, "book");
+            BookStyleControl zoomBook = Viewer.Find<BookStyleControl>(zoom, "ZoomBook");
+            foreach (string button in new[] { "ButtonPageNext", "ButtonPageNext", "ButtonPagePrev", "ButtonPageLast", "ButtonPageTop" })
+            {
+                Viewer.Click(zoom, button);
+                Assert.Equal(book.CurrentSheetIndex, zoomBook.CurrentSheetIndex);
+            }
+        }
+
+        [Fact]
+        public void RightOpeningBookTurnsBothBooksAndEveryPage()
+        {
+            ZoomPage zoom = Viewer.Start(180, Viewer.Pages);
+            foreach (string name in new[] { "book", "ZoomBook" })
+            {
+                BookStyleControl book = Viewer.Find<BookStyleControl>(zoom, name);
+                Assert.Equal(180, ((RotateTransform)book.RenderTransform).Angle);
+                for (int i = 0; i < book.PageCount; i++)
+                {
+                    Grid page = Viewer.Find<Grid>((UserControl)book.GetPage(i), "LayoutRoot");
+                    Assert.Equal(180, ((RotateTransform)page.RenderTransform).Angle);
+                    Assert.Equal(new Point(0.5, 0.5), page.RenderTransformOrigin);
+                }
+            }
+        }
+
+        [Fact]
         public void ContentsEntryGoesToItsPagesSheet()
         {
             ZoomPage zoom = Viewer.Start();
@@ -227,6 +257,8 @@ namespace Tests
 
             Viewer.Click(page, "PlayButton");
             Assert.Equal("Pause", Viewer.Find<Button>(page, "PlayButton").Content);
+            Assert.Equal(MediaElementState.Playing, copyMovie.CurrentState);
+            Assert.True(copyMovie.IsMuted);
             Viewer.Advance(1.2);
             Assert.Equal(1.2, movie.Position.TotalSeconds, 3);
             Assert.Equal(1.0, seek.Value, 1);
@@ -243,7 +275,7 @@ namespace Tests
             Assert.Equal(0.2, Viewer.Find<Slider>(copy, "Volume_Slider").Value, 3);
 
             Viewer.Click(page, "PlayButton");
-            Viewer.Advance(1);
+            Viewer.Advance(0.5);
             Assert.Equal(TimeSpan.Zero, movie.Position);
             Assert.Equal(TimeSpan.Zero, copyMovie.Position);
             Assert.Equal("Play", Viewer.Find<Button>(page, "PlayButton").Content);

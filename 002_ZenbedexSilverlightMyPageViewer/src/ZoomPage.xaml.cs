@@ -490,9 +490,9 @@ namespace Zenbedex.Silverlight.MyPageViewer
         {
             if (leftPageIndex >= 0)
             {
-                // The lens book follows the main book on the same sheet. A left index of 6 gives
+                // The lens book follows the main book on the same sheet. A left index of 5 gives
                 // sheet 3, and a negative index (no left page) falls back to sheet 0.
-                this.ZoomBook.CurrentSheetIndex = leftPageIndex / 2;
+                this.ZoomBook.CurrentSheetIndex = (leftPageIndex + 1) / 2;
             }
             else
             {
