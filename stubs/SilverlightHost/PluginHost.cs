@@ -3,7 +3,8 @@
 // the xap, reads its AppManifest.xaml, loads its assembly parts, creates the entry type, raises
 // Startup with the init params, shows RootVisual (raising Loaded) and pumps the dispatcher. It
 // prints alerts and a text view of what is visible, and reads lines that stand in for the mouse:
-//   click <name or text> | slider <name> <value> | press|move|release <x> <y> | wait <seconds> | quit
+//   click <name or text> | slider <name> <value> | press|move|release <x> <y> | enter|leave <name>
+//   | wait <seconds> | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -159,6 +160,15 @@ namespace SilverlightHost
                     break;
                 case "release":
                     surface.RaiseMouseLeftButtonUp(new Point(Number(words[1]), Number(words[2])));
+                    break;
+                case "enter":
+                case "leave":
+                    UIElement target = ((FrameworkElement)root).FindName(rest) as UIElement;
+                    if (target == null)
+                    {
+                        return "no element " + rest;
+                    }
+                    target.RaiseMouseEnterLeave(words[0] == "enter");
                     break;
                 case "wait":
                     Deployment.Current.Dispatcher.Advance(TimeSpan.FromSeconds(Number(words[1])));
