@@ -163,12 +163,9 @@ namespace System.Windows.Resources
         public StreamResourceInfo(IO.Stream stream, string contentType)
         {
             this.Stream = stream;
-            this.ContentType = contentType;
         }
 
         public IO.Stream Stream { get; private set; }
-
-        public string ContentType { get; private set; }
     }
 }
 

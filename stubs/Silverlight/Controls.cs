@@ -202,19 +202,9 @@ namespace System.Windows.Controls
             element.SetAttached("Grid.Row", value);
         }
 
-        public static int GetRow(UIElement element)
-        {
-            return (int)element.GetAttached("Grid.Row", 0);
-        }
-
         public static void SetColumn(UIElement element, int value)
         {
             element.SetAttached("Grid.Column", value);
-        }
-
-        public static int GetColumn(UIElement element)
-        {
-            return (int)element.GetAttached("Grid.Column", 0);
         }
     }
 
@@ -235,11 +225,6 @@ namespace System.Windows.Controls
         public static void SetDock(UIElement element, Dock dock)
         {
             element.SetAttached("DockPanel.Dock", dock);
-        }
-
-        public static Dock GetDock(UIElement element)
-        {
-            return (Dock)element.GetAttached("DockPanel.Dock", Dock.Left);
         }
     }
 
@@ -370,7 +355,7 @@ namespace System.Windows.Controls.Primitives
         {
             if (this.Click != null)
             {
-                this.Click(this, new RoutedEventArgs { OriginalSource = this });
+                this.Click(this, new RoutedEventArgs());
             }
         }
     }
@@ -396,7 +381,7 @@ namespace System.Windows.Controls.Primitives
                 RoutedEventHandler handler = value == true ? this.Checked : this.Unchecked;
                 if (handler != null)
                 {
-                    handler(this, new RoutedEventArgs { OriginalSource = this });
+                    handler(this, new RoutedEventArgs());
                 }
             }
         }

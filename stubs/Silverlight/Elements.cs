@@ -108,11 +108,6 @@ namespace System.Windows
             this.timeSpan = timeSpan;
         }
 
-        public static Duration Automatic
-        {
-            get { return new Duration(); }
-        }
-
         public bool HasTimeSpan
         {
             get { return this.timeSpan.HasValue; }
@@ -170,7 +165,6 @@ namespace System.Windows
 
     public class RoutedEventArgs : EventArgs
     {
-        public object OriginalSource { get; set; }
     }
 
     public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
@@ -277,7 +271,7 @@ namespace System.Windows
             {
                 if (e.MouseLeftButtonDown != null)
                 {
-                    e.MouseLeftButtonDown(e, new MouseButtonEventArgs(position, this));
+                    e.MouseLeftButtonDown(e, new MouseButtonEventArgs(position));
                 }
             }
         }
@@ -289,7 +283,7 @@ namespace System.Windows
             {
                 if (e.MouseLeftButtonUp != null)
                 {
-                    e.MouseLeftButtonUp(e, new MouseButtonEventArgs(position, this));
+                    e.MouseLeftButtonUp(e, new MouseButtonEventArgs(position));
                 }
             }
         }
@@ -301,7 +295,7 @@ namespace System.Windows
             {
                 if (e.MouseMove != null)
                 {
-                    e.MouseMove(e, new MouseEventArgs(position, this));
+                    e.MouseMove(e, new MouseEventArgs(position));
                 }
             }
         }
@@ -312,7 +306,7 @@ namespace System.Windows
             MouseEventHandler handler = enter ? this.MouseEnter : this.MouseLeave;
             if (handler != null)
             {
-                handler(this, new MouseEventArgs(new Point(), this));
+                handler(this, new MouseEventArgs(new Point()));
             }
         }
 
@@ -467,7 +461,7 @@ namespace System.Windows
         {
             if (this.Loaded != null)
             {
-                this.Loaded(this, new RoutedEventArgs { OriginalSource = this });
+                this.Loaded(this, new RoutedEventArgs());
             }
         }
     }
@@ -564,10 +558,9 @@ namespace System.Windows.Input
     {
         private readonly Point position;
 
-        public MouseEventArgs(Point position, object source)
+        public MouseEventArgs(Point position)
         {
             this.position = position;
-            this.OriginalSource = source;
         }
 
         /// <summary>No layout: every element's origin is the root's.</summary>
@@ -579,12 +572,10 @@ namespace System.Windows.Input
 
     public class MouseButtonEventArgs : MouseEventArgs
     {
-        public MouseButtonEventArgs(Point position, object source)
-            : base(position, source)
+        public MouseButtonEventArgs(Point position)
+            : base(position)
         {
         }
-
-        public bool Handled { get; set; }
     }
 }
 
@@ -601,12 +592,6 @@ namespace System.Windows.Media
         public static DependencyObject GetChild(DependencyObject reference, int childIndex)
         {
             return new List<UIElement>(((UIElement)reference).VisualChildren).FindAll(c => c != null)[childIndex];
-        }
-
-        public static DependencyObject GetParent(DependencyObject reference)
-        {
-            UIElement e = reference as UIElement;
-            return e == null ? null : e.VisualParent;
         }
     }
 }

@@ -142,7 +142,7 @@ namespace System.Windows.Controls
                 this.CurrentState = MediaElementState.Paused;
                 if (this.MediaOpened != null)
                 {
-                    this.MediaOpened(this, new RoutedEventArgs { OriginalSource = this });
+                    this.MediaOpened(this, new RoutedEventArgs());
                 }
                 if (this.AutoPlay)
                 {
@@ -158,7 +158,7 @@ namespace System.Windows.Controls
             this.CurrentState = MediaElementState.Paused;
             if (this.MediaEnded != null)
             {
-                this.MediaEnded(this, new RoutedEventArgs { OriginalSource = this });
+                this.MediaEnded(this, new RoutedEventArgs());
             }
         }
 
