@@ -18,8 +18,9 @@ namespace Tests
 
         public class Page
         {
-            public Page(PageListItemType type, string title, byte[] data, bool onMokuji = false, bool missing = false)
+            public Page(PageListItemType type, string title, byte[] data, bool onMokuji = false, bool missing = false, int hAlign = 0)
             {
+                this.HAlign = hAlign;
                 this.Type = type;
                 this.Title = title;
                 this.Data = data;
@@ -32,6 +33,7 @@ namespace Tests
             public byte[] Data;
             public bool OnMokuji;
             public bool Missing;
+            public int HAlign;
         }
 
         public static string TempFile(string extension)
@@ -74,6 +76,7 @@ namespace Tests
                     row.PageType = (int)pages[i].Type;
                     row.Title = pages[i].Title;
                     row.OnMokuji = pages[i].OnMokuji;
+                    row.HAlign = pages[i].HAlign;
                     if (pages[i].Data != null)
                     {
                         string ext = pages[i].Type == PageListItemType.MOVIE ? ".avi" : ".png";

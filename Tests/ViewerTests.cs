@@ -62,6 +62,33 @@ namespace Tests
                 new TestBook.Page(PageListItemType.IMAGE, "b", TestBook.Png, missing: true));
             Assert.Equal(new[] { "一部のページの読み込みに失敗しました" }, HtmlPage.Window.Alerts);
             Assert.Equal(1, Viewer.Find<BookStyleControl>(zoom, "book").PageCount);
+
+            Viewer.Start(0, new TestBook.Page(PageListItemType.MOVIE, "c", TestBook.Png, missing: true));
+            Assert.Equal(new[] { "全てのページの読み込みに失敗しました" }, HtmlPage.Window.Alerts);
+        }
+
+        [Fact]
+        public void InsideAlignmentIsTowardTheSpineOnEachSide()
+        {
+            ZoomPage zoom = Viewer.Start(0,
+                new TestBook.Page(PageListItemType.IMAGE, "odd", TestBook.Png),
+                new TestBook.Page(PageListItemType.IMAGE, "even", TestBook.Png),
+                new TestBook.Page(PageListItemType.MOVIE, "outward", TestBook.Avi(1, 1000), hAlign: 2));
+            BookStyleControl book = Viewer.Find<BookStyleControl>(zoom, "book");
+            Assert.Equal(HorizontalAlignment.Left, Viewer.Find<Image>((PageType00)book.GetPage(0), "Target").HorizontalAlignment);
+            Assert.Equal(HorizontalAlignment.Right, Viewer.Find<Image>((PageType00)book.GetPage(1), "Target").HorizontalAlignment);
+            Assert.Equal(HorizontalAlignment.Right, Viewer.Find<MediaElement>((PageType01)book.GetPage(2), "movie").HorizontalAlignment);
+            Assert.Equal(VerticalAlignment.Center, Viewer.Find<Image>((PageType00)book.GetPage(0), "Target").VerticalAlignment);
+        }
+
+        [Fact]
+        public void UnhandledErrorIsReportedToThePage()
+        {
+            Viewer.Start();
+            Deployment.Current.Dispatcher.BeginInvoke(delegate { throw new InvalidOperationException("bad \"page\""); });
+            Viewer.Pump();
+            Assert.Single(HtmlPage.Window.Scripts);
+            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight 2 Application bad 'page'", HtmlPage.Window.Scripts[0]);
         }
 
         [Fact]
