@@ -26,8 +26,6 @@ namespace System.Windows.Controls
 
         public Brush Background { get; set; }
 
-        public Brush Foreground { get; set; }
-
         public bool IsEnabled { get; set; }
 
         protected object DefaultStyleKey { get; set; }

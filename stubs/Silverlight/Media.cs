@@ -35,11 +35,6 @@ namespace System.Windows.Media
         {
             return new Color { A = a, R = r, G = g, B = b };
         }
-
-        public override string ToString()
-        {
-            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", this.A, this.R, this.G, this.B);
-        }
     }
 
     public class Brush : DependencyObject
