@@ -95,16 +95,10 @@ namespace System.Windows.Threading
             this.Pump();
             while (true)
             {
-                Timer next = null;
+                Timer next;
                 lock (this.gate)
                 {
-                    foreach (Timer t in this.timers)
-                    {
-                        if (t.Due <= end && (next == null || t.Due < next.Due || (t.Due == next.Due && t.Order < next.Order)))
-                        {
-                            next = t;
-                        }
-                    }
+                    next = this.Earliest(end);
                 }
                 if (next == null)
                 {
@@ -128,14 +122,7 @@ namespace System.Windows.Threading
                 {
                     return this.queue.Dequeue();
                 }
-                Timer due = null;
-                foreach (Timer t in this.timers)
-                {
-                    if (t.Due <= now && (due == null || t.Due < due.Due || (t.Due == due.Due && t.Order < due.Order)))
-                    {
-                        due = t;
-                    }
-                }
+                Timer due = this.Earliest(now);
                 if (due != null)
                 {
                     this.timers.Remove(due);
@@ -143,6 +130,20 @@ namespace System.Windows.Threading
                 }
             }
             return null;
+        }
+
+        /// <summary>The timer due first (in scheduling order among equals) at or before the limit; called under the lock.</summary>
+        private Timer Earliest(TimeSpan limit)
+        {
+            Timer first = null;
+            foreach (Timer t in this.timers)
+            {
+                if (t.Due <= limit && (first == null || t.Due < first.Due || (t.Due == first.Due && t.Order < first.Order)))
+                {
+                    first = t;
+                }
+            }
+            return first;
         }
 
         /// <summary>An exception on the dispatcher goes to Application.UnhandledException, as in the plug-in.</summary>
