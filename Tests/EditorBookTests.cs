@@ -66,6 +66,7 @@ namespace Tests
             try
             {
                 Assert.Throws<IOException>(() => new ZipPackager().Open(path));
+                Assert.Throws<IOException>(() => new ZipPackager(TestBook.TempFile(".book")));
             }
             finally
             {

@@ -322,6 +322,9 @@ namespace MyPageEditor
             // that follow use the .png extension to match.
             newImage_L.Save(stream_1, System.Drawing.Imaging.ImageFormat.Png);
             newImage_R.Save(stream_2, System.Drawing.Imaging.ImageFormat.Png);
+            orgImage.Dispose();
+            newImage_L.Dispose();
+            newImage_R.Dispose();
 
             // Both new page names take a side prefix plus the original base name, e.g. "scan.jpg"
             // becomes "L_scan.png" and "R_scan.png", and the titles get the same prefix.
@@ -382,6 +385,9 @@ namespace MyPageEditor
             MemoryStream stream_2 = new MemoryStream();
             newImage_T.Save(stream_1, System.Drawing.Imaging.ImageFormat.Png);
             newImage_B.Save(stream_2, System.Drawing.Imaging.ImageFormat.Png);
+            orgImage.Dispose();
+            newImage_T.Dispose();
+            newImage_B.Dispose();
 
             string file_1 = "T_" + System.IO.Path.GetFileNameWithoutExtension(currentItem.FileName) + ".png";
             var recItem_1 = PageItemCollection.PageListTable.NewPageListTableRow();
@@ -587,7 +593,7 @@ namespace MyPageEditor
                             string resource = @"Resource\Page" +
                                 Convert.ToString(i + 1) +
                                 Path.GetExtension(record.FileName);
-                            zip.AddFile(resource, record.RawData, "image/jpeg");
+                            zip.AddFile(resource, record.RawData, System.Web.MimeMapping.GetMimeMapping(resource));
                             pageRec.PagePath = resource.Replace(@"\", "/");
                         }
                         pageList.AddPageListTableRow(pageRec);

@@ -45,7 +45,10 @@ namespace MyPageEditor
             // entry whose stream was absent), so _ms stays null in that case.
             if (!string.IsNullOrEmpty(path))
             {
-                _ms = CopyStream(File.OpenRead(_dataPath));
+                using (var fs = File.OpenRead(_dataPath))
+                {
+                    _ms = CopyStream(fs);
+                }
             }
 
             // BitmapFrame.Create reads from _ms, which is kept open for the item's lifetime
@@ -565,6 +568,7 @@ namespace MyPageEditor
             // Must run before MakeTempFile, which writes into the last directory created here.
             MakeTempDir(bookFileName);
 
+            using (getFromZip)
             using (StreamReader pagelistReader = new StreamReader(getFromZip.GetFile(@"/Document/PageList.xml")))
             {
                 string pagelist;
@@ -575,7 +579,7 @@ namespace MyPageEditor
                 // Pages are ordered by the stored PageNo, but each one is numbered again from the
                 // current Count, so imported pages follow existing ones.
                 var pagedocs = doc.Descendants("PageListTable").OrderBy(
-                                                            docs => (int)docs.Element("PageNo")
+                                                            docs => (int)CheckNull(docs.Element("PageNo"), "PageNo", 0)
                                                   ).Select(
                                                             docs =>
                                                                 new BookPageInfo()
@@ -598,7 +602,6 @@ namespace MyPageEditor
                   // settings.
                   if (pagedocs.Count() == 0)
                   {
-                      getFromZip.Close();
                       return;
                   }
 
@@ -741,6 +744,7 @@ namespace MyPageEditor
                     }
                 }
             }
+            xps.Close();
         }
 
         /// <summary>作業ディレクトリの作成</summary>
@@ -848,6 +852,17 @@ namespace MyPageEditor
         public void Dispose()
         {
             _book.Dispose();
+            // 作業ファイル、作業ディレクトリ（作成の逆順）を削除
+            foreach (var file in tempFiles)
+            {
+                file.Delete();
+            }
+            for (int i = tempDirs.Count - 1; i >= 0; i--)
+            {
+                tempDirs[i].Delete();
+            }
+            tempFiles.Clear();
+            tempDirs.Clear();
         }
     }
 }

@@ -103,6 +103,15 @@ namespace MyPageEditor
             }
         }
 
+        /// <summary>ウィンドウを閉じた際にタイマーを止める</summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            if (timer != null)
+            {
+                timer.Stop();
+            }
+        }
+
         /// <summary>動画の再生を終了した際の処理</summary>
         private void mediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {

@@ -30,8 +30,7 @@ namespace MyPageEditor
 
         public ZipPackager(string packagePath)
         {
-            m_PackagePath = packagePath;
-            package = Package.Open(packagePath, FileMode.Create);
+            this.CreateOpen(packagePath);
         }
 
         #endregion
@@ -66,7 +65,7 @@ namespace MyPageEditor
 
         public void Close()
         {
-            if(!string.IsNullOrEmpty(m_PackagePath))
+            if(package != null)
             {
                 package.Close();
                 package = null;
@@ -77,7 +76,7 @@ namespace MyPageEditor
 
         public void AddFile(string filePath, Stream fileStream, string contentType)
         {
-            if(!string.IsNullOrEmpty(m_PackagePath))
+            if(package != null)
             {
                 // CreatePartUri takes a path relative to the package root and adds a leading
                 // slash, e.g. "pages/p1.html" becomes "/pages/p1.html".
@@ -95,7 +94,7 @@ namespace MyPageEditor
 
         public Stream GetFile(string filePath)
         {
-            if(!string.IsNullOrEmpty(m_PackagePath))
+            if(package != null)
             {
                 // Used as given, so the path must already be a part URI such as "/pages/p1.html".
                 var partUri = new Uri(filePath, UriKind.RelativeOrAbsolute);
@@ -129,7 +128,7 @@ namespace MyPageEditor
 
         public void Dispose()
         {
-            // A second call does nothing, because Close has already emptied the path.
+            // A second call does nothing, because Close has already released the package.
             this.Close();
         }
     }

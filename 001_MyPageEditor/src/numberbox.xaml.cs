@@ -154,7 +154,9 @@ namespace MyPageEditor
             nowText = nowText.Remove( numText.SelectionStart ,numText.SelectionLength );
             nowText = nowText.Insert( numText.SelectionStart,e.Text );
 
-            decimal nowValue = Convert.ToDecimal(nowText);
+            decimal nowValue;
+            if ( !decimal.TryParse( nowText, out nowValue ) )
+                return;
 
             if ( nowValue < MinValue || nowValue > MaxValue )
             {
@@ -166,6 +168,13 @@ namespace MyPageEditor
             _value = nowValue;
 
             e.Handled = false;
+        }
+
+        private void numText_TextChanged( object sender, TextChangedEventArgs e )
+        {
+            // Backspace and Delete change the text without text input, so the value follows the
+            // text here; an empty box reads as 0.
+            decimal.TryParse( numText.Text, out _value );
         }
 
         private void numText_PreviewKeyDown(object sender, KeyEventArgs e)
