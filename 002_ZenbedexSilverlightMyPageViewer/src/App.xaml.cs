@@ -24,14 +24,14 @@ namespace Zenbedex.Silverlight.MyPageViewer
 
             try
             {
-                // Throws if the BookDocument init parameter is absent; the catch turns any startup
-                // failure, including from ZoomPage, into an alert.
+                // Throws if the BookDocument init parameter is absent, which the catch turns into an
+                // alert; any other failure goes on to Application_UnhandledException.
                 string path = e.InitParams["BookDocument"];
                 ZoomPage mainPage = new ZoomPage(path);
                 this.RootVisual = mainPage;
 
             }
-            catch
+            catch (System.Collections.Generic.KeyNotFoundException)
             {
                 HtmlPage.Window.Alert("ブックが指定されていません");
             }

@@ -93,7 +93,11 @@ namespace Zenbedex.Silverlight.MyPageViewer
             Seek_Slider.Maximum = maxSeekValue;
 
             // A fresh storyboard is created on each open; each one restarts itself in
-            // timer_Completed, so reopening adds another running loop.
+            // timer_Completed, so the one from the previous open is stopped first.
+            if (timer != null)
+            {
+                timer.Stop();
+            }
             timer = new Storyboard();
             timer.Duration = new Duration(TimeSpan.FromSeconds(0.5));   //0.5秒おきにシークバーを更新。
             timer.Completed += new EventHandler(timer_Completed);

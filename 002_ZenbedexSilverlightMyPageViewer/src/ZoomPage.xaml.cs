@@ -119,6 +119,8 @@ namespace Zenbedex.Silverlight.MyPageViewer
             // The package stream is read as a zip-style resource container. PageList.xml is
             // expected under Document/ inside it.
             StreamResourceInfo sriXmlBook = Application.GetResourceStream(sriBookInf, relURI);
+            // A locally opened file is closed on every way out, a failed parse included.
+            using (packageStream as System.IO.FileStream)
             using (StreamReader sr = new StreamReader(sriXmlBook.Stream))
             {
                 string xmlString = sr.ReadToEnd();

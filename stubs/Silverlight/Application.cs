@@ -55,12 +55,12 @@ namespace System.Windows
 
         public UIElement RootVisual { get; set; }
 
-        /// <summary>Raises Startup, as the plug-in does once the application is created.</summary>
+        /// <summary>Raises Startup, as the plug-in does once the application is created; an exception goes to UnhandledException.</summary>
         public void RaiseStartup(IDictionary<string, string> initParams)
         {
             if (this.Startup != null)
             {
-                this.Startup(this, new StartupEventArgs(initParams));
+                Threading.Dispatcher.Run(() => this.Startup(this, new StartupEventArgs(initParams)));
             }
         }
 

@@ -147,7 +147,7 @@ namespace System.Windows.Threading
         }
 
         /// <summary>An exception on the dispatcher goes to Application.UnhandledException, as in the plug-in.</summary>
-        private static void Run(Action a)
+        internal static void Run(Action a)
         {
             try
             {
