@@ -668,7 +668,6 @@ namespace MyPageEditor
                     this.BookSettings[0].BackColorB = (byte)book.BackColorB;
                 }
             }
-            getFromZip.Close();
 		}
 
         /// <summary>

@@ -119,7 +119,8 @@ namespace Zenbedex.Silverlight.MyPageViewer
             // The package stream is read as a zip-style resource container. PageList.xml is
             // expected under Document/ inside it.
             StreamResourceInfo sriXmlBook = Application.GetResourceStream(sriBookInf, relURI);
-            // A locally opened file is closed on every way out, a failed parse included.
+            // A locally opened file is closed on every way out, a failed parse included; a
+            // downloaded stream is left as it is.
             using (packageStream as System.IO.FileStream)
             using (StreamReader sr = new StreamReader(sriXmlBook.Stream))
             {
@@ -270,12 +271,6 @@ namespace Zenbedex.Silverlight.MyPageViewer
             // Reset before reading settings, so only an Angle of 90 turns on the size swap in
             // userControl_SizeChanged.
             this.isAngle90 = false;
-            // Only a locally opened file stream is disposed here. A downloaded stream is left as
-            // it is.
-            if (packageStream is System.IO.FileStream)
-            {
-                packageStream.Dispose();
-            }
             if (settings.Angle == 180)
             {
                 this.Angle180.Begin();
