@@ -58,8 +58,8 @@ namespace MyPageEditor
 
             // BackGroundWorker
             _worker = new BackgroundWorker();
-            _worker.ProgressChanged += (_worker_ProgressChanged);
-            _worker.DoWork += (_worker_DoWork);
+            _worker.ProgressChanged += _worker_ProgressChanged;
+            _worker.DoWork += _worker_DoWork;
             _worker.WorkerReportsProgress = true;
             _worker.WorkerSupportsCancellation = false;
 
@@ -560,7 +560,7 @@ namespace MyPageEditor
             object sender,
             DoWorkEventArgs e)
         {
-            BackgroundWorker worker = ((BackgroundWorker)sender);
+            BackgroundWorker worker = (BackgroundWorker)sender;
             string bookFile = e.Argument as string;
             // Integer division gives each page an equal step and keeps one step spare, e.g. 3
             // pages give 100 / 4 = 25, so the loop reports 25, 50 and 75 and the final 100 is only

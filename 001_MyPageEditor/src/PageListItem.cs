@@ -164,9 +164,9 @@ namespace MyPageEditor
                 // item edits; the copy is not added to the table.
                 var table = row.Table as PageListTableDataTable;
                 var newRow = table.NewPageListTableRow();
-                foreach (var column in table.Columns)
+                foreach (DataColumn column in table.Columns)
                 {
-                    newRow[column as DataColumn] = row[column as DataColumn];
+                    newRow[column] = row[column];
                 }
                 return newRow;
             }
@@ -272,8 +272,7 @@ namespace MyPageEditor
         {
             get
             {
-                var color = System.Windows.Media.Color.FromArgb(this.row.BackColorA, this.row.BackColorR, this.row.BackColorG, this.row.BackColorB);
-                return color;
+                return System.Windows.Media.Color.FromArgb(this.row.BackColorA, this.row.BackColorR, this.row.BackColorG, this.row.BackColorB);
             }
             set
             {
@@ -350,7 +349,7 @@ namespace MyPageEditor
             int len = 0;
 
             source.Seek(0, SeekOrigin.Begin);
-            while ((len = source.Read(buf, 0, 4096)) > 0)
+            while ((len = source.Read(buf, 0, buf.Length)) > 0)
             {
                 mem.Write(buf, 0, len);
             }
@@ -483,8 +482,7 @@ namespace MyPageEditor
             get
             {
                 var bsRow = this.BookSettings[0];
-                var color = System.Windows.Media.Color.FromArgb(bsRow.BackColorA, bsRow.BackColorR, bsRow.BackColorG, bsRow.BackColorB);
-                return color;
+                return System.Windows.Media.Color.FromArgb(bsRow.BackColorA, bsRow.BackColorR, bsRow.BackColorG, bsRow.BackColorB);
             }
             set
             {
@@ -571,31 +569,27 @@ namespace MyPageEditor
             using (getFromZip)
             using (StreamReader pagelistReader = new StreamReader(getFromZip.GetFile(@"/Document/PageList.xml")))
             {
-                string pagelist;
-
-                pagelist = pagelistReader.ReadToEnd();
-
-                var doc = System.Xml.Linq.XDocument.Parse(pagelist);
+                var doc = System.Xml.Linq.XDocument.Parse(pagelistReader.ReadToEnd());
                 // Pages are ordered by the stored PageNo, but each one is numbered again from the
                 // current Count, so imported pages follow existing ones.
                 var pagedocs = doc.Descendants("PageListTable").OrderBy(
-                                                            docs => (int)CheckNull(docs.Element("PageNo"), "PageNo", 0)
+                                                            page => (int)CheckNull(page.Element("PageNo"), "PageNo", 0)
                                                   ).Select(
-                                                            docs =>
+                                                            page =>
                                                                 new BookPageInfo()
                                                                 {
-                                                                    PageNo = (int)CheckNull(docs.Element("PageNo"), "PageNo", 0),
-                                                                    PagePath = (string)CheckNull(docs.Element("PagePath"), "PagePath", ""),
-                                                                    PageType = (int)CheckNull(docs.Element("PageType"), "PageType", -1),
-                                                                    Title = (string)CheckNull(docs.Element("Title"), "Title", ""),
-                                                                    BackColorA = (int)CheckNull(docs.Element("BackColorA"), "BackColorA", 255),
-                                                                    BackColorR = (int)CheckNull(docs.Element("BackColorR"), "BackColorR", 255),
-                                                                    BackColorG = (int)CheckNull(docs.Element("BackColorG"), "BackColorG", 255),
-                                                                    BackColorB = (int)CheckNull(docs.Element("BackColorB"), "BackColorB", 255),
-                                                                    HAlign = (int)CheckNull(docs.Element("HAlign"), "HAlign", 0),
-                                                                    VAlign = (int)CheckNull(docs.Element("VAlign"), "VAlign", 1),
-                                                                    Tag = (string)CheckNull(docs.Element("Tag"), "Tag", ""),
-                                                                    OnMokuji = (bool)CheckNull(docs.Element("OnMokuji"), "OnMokuji", false)
+                                                                    PageNo = (int)CheckNull(page.Element("PageNo"), "PageNo", 0),
+                                                                    PagePath = (string)CheckNull(page.Element("PagePath"), "PagePath", ""),
+                                                                    PageType = (int)CheckNull(page.Element("PageType"), "PageType", (int)PageListItemType.UNKNOWN),
+                                                                    Title = (string)CheckNull(page.Element("Title"), "Title", ""),
+                                                                    BackColorA = (int)CheckNull(page.Element("BackColorA"), "BackColorA", 255),
+                                                                    BackColorR = (int)CheckNull(page.Element("BackColorR"), "BackColorR", 255),
+                                                                    BackColorG = (int)CheckNull(page.Element("BackColorG"), "BackColorG", 255),
+                                                                    BackColorB = (int)CheckNull(page.Element("BackColorB"), "BackColorB", 255),
+                                                                    HAlign = (int)CheckNull(page.Element("HAlign"), "HAlign", 0),
+                                                                    VAlign = (int)CheckNull(page.Element("VAlign"), "VAlign", (int)VerticalAlignment.Center),
+                                                                    Tag = (string)CheckNull(page.Element("Tag"), "Tag", ""),
+                                                                    OnMokuji = (bool)CheckNull(page.Element("OnMokuji"), "OnMokuji", false)
                                                                 }
                   );
                   // An archive with no page entries leaves the list untouched and skips the book
@@ -605,10 +599,10 @@ namespace MyPageEditor
                       return;
                   }
 
-                  foreach (BookPageInfo ui in pagedocs)
+                  foreach (BookPageInfo info in pagedocs)
                   {
-                    string path = ui.PagePath;
-                    var type = (PageListItemType)ui.PageType;
+                    string path = info.PagePath;
+                    var type = (PageListItemType)info.PageType;
                     Stream stream = null;
 
                     // MOKUJI and UNKNOWN entries have no file in the archive, so they are built
@@ -634,26 +628,26 @@ namespace MyPageEditor
                         path = MakeTempFile(path, stream);
                         item = new PageListItem(newRow, type, path);
                     }
-                    item.PageTitle = ui.Title;
+                    item.PageTitle = info.Title;
                     item.PageNo = this.Count;
 
                     // Every page, the contents page included, keeps its stored alignment, colour
                     // and OnMokuji values.
-                    item.HAlign = (PageHorizontalAlignment)ui.HAlign;
-                    item.VAlign = (VerticalAlignment)ui.VAlign;
-                    item.BackColor = ui.BackColor;
-                    item.OnMokuji = ui.OnMokuji;
+                    item.HAlign = (PageHorizontalAlignment)info.HAlign;
+                    item.VAlign = (VerticalAlignment)info.VAlign;
+                    item.BackColor = info.BackColor;
+                    item.OnMokuji = info.OnMokuji;
                     this.Add(item);
                 }
 
                 var books = doc.Descendants("BookSettings").Select(
-                                                                doc2 => new BookSetting()
+                                                                setting => new BookSetting()
                                                                 {
-                                                                    BackColorA = (int)doc2.Element("BackColorA"),
-                                                                    BackColorR = (int)doc2.Element("BackColorR"),
-                                                                    BackColorG = (int)doc2.Element("BackColorG"),
-                                                                    BackColorB = (int)doc2.Element("BackColorB"),
-                                                                    Angle = (int)doc2.Element("Angle")
+                                                                    BackColorA = (int)setting.Element("BackColorA"),
+                                                                    BackColorR = (int)setting.Element("BackColorR"),
+                                                                    BackColorG = (int)setting.Element("BackColorG"),
+                                                                    BackColorB = (int)setting.Element("BackColorB"),
+                                                                    Angle = (int)setting.Element("Angle")
                                                                 }
                 );
                 // Only the first BookSettings element is used; its colours are narrowed to byte,
@@ -802,7 +796,7 @@ namespace MyPageEditor
                 int len = 0;
 
                 source.Seek(0, SeekOrigin.Begin);
-                while ((len = source.Read(buf, 0, 4096)) > 0)
+                while ((len = source.Read(buf, 0, buf.Length)) > 0)
                 {
                     fs.Write(buf, 0, len);
                 }

@@ -33,8 +33,7 @@ namespace MyPageEditor
             {
                 // NaturalDuration is only known once the media has opened, which is why the Play
                 // button stays disabled until MediaOpened.
-                var pos = mediaElement.NaturalDuration.TimeSpan.TotalSeconds;
-                this.SeekSlider.Maximum = pos;
+                this.SeekSlider.Maximum = mediaElement.NaturalDuration.TimeSpan.TotalSeconds;
                 timer = new Storyboard();
                 // An empty Storyboard serves as a half-second timer; timer_Completed restarts it,
                 // so the slider updates about twice a second.
@@ -68,8 +67,7 @@ namespace MyPageEditor
             // the thumb back.
             if (!isSeek)
             {
-                var pos = mediaElement.Position.TotalSeconds;
-                SeekSlider.Value = pos;
+                SeekSlider.Value = mediaElement.Position.TotalSeconds;
             }
             timer.Begin();
         }
@@ -90,8 +88,7 @@ namespace MyPageEditor
                 mediaElement.Pause();
                 // The slider value is in seconds, converted to milliseconds, e.g. 12.5 becomes
                 // 12500.
-                var pos = new TimeSpan(0, 0, 0, 0, (int)(SeekSlider.Value * 1000.0));
-                mediaElement.Position = pos;
+                mediaElement.Position = new TimeSpan(0, 0, 0, 0, (int)(SeekSlider.Value * 1000.0));
                 // Playback resumes only when the button shows Pause, that is, when the video was
                 // playing before the seek.
                 if (!PlayButton.Content.Equals("Play"))

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Packaging;
 
@@ -14,10 +13,6 @@ namespace MyPageEditor
         /// Open on another throw. An empty path means nothing is open.
         /// </summary>
         private static string m_PackagePath;
-
-        #endregion
-
-        #region フィールド
 
         private Package package;
 
@@ -82,9 +77,9 @@ namespace MyPageEditor
                 // slash, e.g. "pages/p1.html" becomes "/pages/p1.html".
                 var partUri = PackUriHelper.CreatePartUri(new Uri(filePath, UriKind.Relative));
                 // Creating a part whose URI already exists in the package throws.
-                var pakageFile = package.CreatePart(partUri, contentType, CompressionOption.Maximum);
+                var packageFile = package.CreatePart(partUri, contentType, CompressionOption.Maximum);
 
-                CopyStream(fileStream, pakageFile.GetStream());
+                CopyStream(fileStream, packageFile.GetStream());
             }
             else
             {
@@ -98,9 +93,9 @@ namespace MyPageEditor
             {
                 // Used as given, so the path must already be a part URI such as "/pages/p1.html".
                 var partUri = new Uri(filePath, UriKind.RelativeOrAbsolute);
-                var pakageFile = package.GetPart(partUri);
+                var packageFile = package.GetPart(partUri);
 
-                return pakageFile.GetStream(FileMode.Open);
+                return packageFile.GetStream(FileMode.Open);
             }
             else
             {
@@ -118,7 +113,7 @@ namespace MyPageEditor
             // Rewinds first, so the whole source is copied whatever its position; the stream must
             // support seeking.
             source.Seek(0, SeekOrigin.Begin);
-            while((size = source.Read(buffer, 0, 4096)) > 0)
+            while((size = source.Read(buffer, 0, buffer.Length)) > 0)
             {
                 target.Write(buffer, 0, size);
             }

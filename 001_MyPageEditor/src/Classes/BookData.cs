@@ -54,8 +54,7 @@ namespace MyPageEditor.Classes
             {
                 AddColumn(this, "PageNo", typeof(int), 0);
                 AddColumn(this, "PagePath", typeof(string), DBNull.Value);
-                // PageListItemType.UNKNOWN
-                AddColumn(this, "PageType", typeof(int), -1);
+                AddColumn(this, "PageType", typeof(int), (int)PageListItemType.UNKNOWN);
                 AddColumn(this, "Title", typeof(string), DBNull.Value);
                 AddColumn(this, "BackColorA", typeof(byte), (byte)255);
                 AddColumn(this, "BackColorR", typeof(byte), (byte)255);

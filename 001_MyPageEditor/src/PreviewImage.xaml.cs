@@ -5,7 +5,7 @@ using System.Windows.Media;
 namespace MyPageEditor
 {
     /// <summary>
-    /// UIVisual.xaml の相互作用ロジック
+    /// PreviewImage.xaml の相互作用ロジック
     /// </summary>
     public partial class PreviewImage : Window
     {
