@@ -1,6 +1,6 @@
 namespace Zenbedex.Silverlight.MyPageViewer
 {
-    //.bpgファイルのデータ
+    //.bookファイルのデータ
     public class BookPageInfo
     {
         private int _PageNo;

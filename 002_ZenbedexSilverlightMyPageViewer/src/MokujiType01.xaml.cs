@@ -72,7 +72,7 @@ using System.Windows.Media.Animation;
             newButton.HorizontalAlignment = button.HorizontalAlignment;
             newButton.Style = button.Style;
 
-            return (newButton);
+            return newButton;
         }
 
         public void SetAlignment(HorizontalAlignment hAlign,VerticalAlignment vAlign)

@@ -58,7 +58,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
 
             // Copies in 4096-byte blocks until Read returns 0; the copy is rewound so SetSource
             // reads from the start.
-            while ((readSize = source.Read(buffer, 0, 4096)) > 0)
+            while ((readSize = source.Read(buffer, 0, buffer.Length)) > 0)
             {
                 dest.Write(buffer, 0, readSize);
             }
@@ -156,7 +156,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
         {
             // The handler is declared with the base args type, so the routed args are cast back to
             // read NewValue.
-            RoutedPropertyChangedEventArgs<double> args = (RoutedPropertyChangedEventArgs<double>)(object)e;
+            RoutedPropertyChangedEventArgs<double> args = (RoutedPropertyChangedEventArgs<double>)e;
 
             // Slider holds seconds; 12.345 becomes 12345 ms. The int cast overflows past about
             // 24.8 days of video.
@@ -182,8 +182,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
             // from under the user.
             if (!Seek_Slider.IsDragging)
             {
-                double seekSliderValue;
-                seekSliderValue =  movie.Position.TotalSeconds;
+                double seekSliderValue = movie.Position.TotalSeconds;
                 Seek_Slider.Value = seekSliderValue;
 
                 if (child != null)
@@ -212,7 +211,6 @@ namespace Zenbedex.Silverlight.MyPageViewer
             }
 
             ((Storyboard)sender).Begin();
-            return;
         }
 
         private void Volume_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

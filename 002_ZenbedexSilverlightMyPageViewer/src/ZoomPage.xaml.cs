@@ -96,9 +96,9 @@ namespace Zenbedex.Silverlight.MyPageViewer
         /// <summary>
         /// ページリスト読み込み
         /// </summary>
-        private static void DoWork(object myClass)
+        private static void DoWork(object state)
         {
-            ZoomPage zoompage = (ZoomPage)myClass;
+            ZoomPage zoompage = (ZoomPage)state;
             // The worker thread only posts the load back to the UI thread. Parsing and page
             // creation touch controls, so they run on the dispatcher.
             zoompage.Dispatcher.BeginInvoke(delegate
@@ -124,12 +124,11 @@ namespace Zenbedex.Silverlight.MyPageViewer
             using (packageStream as System.IO.FileStream)
             using (StreamReader sr = new StreamReader(sriXmlBook.Stream))
             {
-                string xmlString = sr.ReadToEnd();
-                XDocument document = XDocument.Parse(xmlString);
+                XDocument document = XDocument.Parse(sr.ReadToEnd());
                 // This query is deferred, so each Count and ToArray below re-reads the XML. The
                 // order by PageNo fixes both the page order and the indices used by the table of
                 // contents.
-                IEnumerable<BookPageInfo> contacts = from doc in document.Descendants("PageListTable")
+                IEnumerable<BookPageInfo> pages = from doc in document.Descendants("PageListTable")
                                                      orderby (int)doc.Element("PageNo")
                                                      select new BookPageInfo
                             {
@@ -156,7 +155,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
                                                     BackColorB = (int)doc.Element("BackColorB"),
                                                     Angle = (int)doc.Element("Angle")
                                                 };
-                if (contacts.Count() != 0)
+                if (pages.Count() != 0)
                 {
                     // Reached only when the page list has entries, and then a BookSettings element
                     // must also exist, or First throws. Otherwise the default BookInfo values are
@@ -164,7 +163,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
                     settings = setting.First();
                 }
 
-                if (contacts.Count() == 0)
+                if (pages.Count() == 0)
                 {
                     this.progress1.Value = 100;
                     HtmlPage.Window.Alert("ページの読み込みに失敗しました");//ページリストが読み取れずに終了
@@ -176,9 +175,9 @@ namespace Zenbedex.Silverlight.MyPageViewer
                     // This is integer division, so the page steps add up to 50 or less. With 3
                     // pages each step is 16 (total 48), and with more than 50 pages it is 0. The
                     // bar is forced to 100 after the loop anyway.
-                    int per = 50 / contacts.Count();//ページ読み込みの進行度合い
+                    int per = 50 / pages.Count();//ページ読み込みの進行度合い
                     List<int> errorList = new List<int>();
-                    foreach (BookPageInfo doc in contacts)
+                    foreach (BookPageInfo info in pages)
                     {
                         try
                         {
@@ -187,54 +186,51 @@ namespace Zenbedex.Silverlight.MyPageViewer
                             // pages and the 1-based numbers put in errorList.
                             pageNo++;
 
-                            if (doc.PageType == (int)PageListItemType.IMAGE || doc.PageType == (int)PageListItemType.XPS)
+                            if (info.PageType == (int)PageListItemType.IMAGE || info.PageType == (int)PageListItemType.XPS)
                             {//イメージページまたは現時点では静的ファイルを表示するXPS用        
-                                PageType00 _image;
-                                _image = LoadImagePageFromPackage(pageNo, doc, packageStream);
-                                this.book.SetPage(_image);
+                                PageType00 page = LoadImagePageFromPackage(pageNo, info, packageStream);
+                                this.book.SetPage(page);
 
-                                PageType00 _zoom = _image.MakeChild();
-                                this.ZoomBook.SetPage(_zoom);//PageType00に変換する。
+                                PageType00 zoomPage = page.MakeChild();
+                                this.ZoomBook.SetPage(zoomPage);//PageType00に変換する。
 
                                 // Each page is rotated as well as the whole book (see the Angle180
                                 // call below) when the book angle is 180.
                                 if (settings.Angle == 180)
                                 {
-                                    _image.Angle180.Begin();
-                                    _zoom.Angle180.Begin();
+                                    page.Angle180.Begin();
+                                    zoomPage.Angle180.Begin();
                                 }
                             }
-                            else if (doc.PageType == (int)PageListItemType.MOVIE)
+                            else if (info.PageType == (int)PageListItemType.MOVIE)
                             {//ムービーページ
-                                PageType01 _image;
-                                _image = LoadMoviePageFromPackage(pageNo, doc, packageStream);
-                                this.book.SetPage(_image);
+                                PageType01 page = LoadMoviePageFromPackage(pageNo, info, packageStream);
+                                this.book.SetPage(page);
 
-                                PageType01 _zoom = _image.MakeChild();
-                                this.ZoomBook.SetPage(_zoom);
+                                PageType01 zoomPage = page.MakeChild();
+                                this.ZoomBook.SetPage(zoomPage);
                                 if (settings.Angle == 180)
                                 {
-                                    _image.Angle180.Begin();
-                                    _zoom.Angle180.Begin();
+                                    page.Angle180.Begin();
+                                    zoomPage.Angle180.Begin();
                                 }
                             }
-                            else if (doc.PageType == (int)PageListItemType.MOKUJI)
+                            else if (info.PageType == (int)PageListItemType.MOKUJI)
                             {//目次ページ、ページリスト全てを渡す。
-                                MokujiType01 _image;
                                 // Passes the whole ordered list, so table-of-contents entries
                                 // refer to positions in it, including pages that later fail to
                                 // load.
-                                _image = LoadMokujiFromPackage(pageNo, doc, contacts.ToArray<BookPageInfo>());
-                                _image.PageSelected += new MokujiType01.PageSelectedEventHandler(this.mokuji_PageSelected);
-                                this.book.SetPage(_image);
+                                MokujiType01 page = LoadMokujiFromPackage(pageNo, info, pages.ToArray());
+                                page.PageSelected += new MokujiType01.PageSelectedEventHandler(this.mokuji_PageSelected);
+                                this.book.SetPage(page);
 
-                                MokujiType01 _zoom = _image.MakeChild();
-                                this.ZoomBook.SetPage(_zoom);
+                                MokujiType01 zoomPage = page.MakeChild();
+                                this.ZoomBook.SetPage(zoomPage);
 
                                 if (settings.Angle == 180)
                                 {
-                                    _image.Angle180.Begin();
-                                    _zoom.Angle180.Begin();
+                                    page.Angle180.Begin();
+                                    zoomPage.Angle180.Begin();
                                 }
                             }
                             // Counts only pages that loaded without throwing, and LastButton_Click
@@ -251,7 +247,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
                     //エラーハンドリング
                     if (errorList.Count > 0)
                     {
-                        if (errorList.Count < contacts.Count())
+                        if (errorList.Count < pages.Count())
                         {//一ページでも読み込みに成功していた場合
                             HtmlPage.Window.Alert("一部のページの読み込みに失敗しました");
                         }
@@ -387,7 +383,7 @@ namespace Zenbedex.Silverlight.MyPageViewer
             return pageMovie;
         }
 
-        public MokujiType01 LoadMokujiFromPackage(int pageNo, BookPageInfo dataInfo, BookPageInfo[] docList)
+        public MokujiType01 LoadMokujiFromPackage(int pageNo, BookPageInfo dataInfo, BookPageInfo[] pageList)
         {
             MokujiType01 pageMoku = new MokujiType01();
             HorizontalAlignment h = HorizontalAlignment.Center;
@@ -432,10 +428,10 @@ namespace Zenbedex.Silverlight.MyPageViewer
             int i = 0;
             // i advances for every page, not just listed ones, so each entry's index stays equal
             // to its position in the full list.
-            foreach (BookPageInfo doc in docList)
+            foreach (BookPageInfo info in pageList)
             {
-                if (doc.OnMokuji == true)
-                    pageMoku.AddContents(doc.Title, i);
+                if (info.OnMokuji == true)
+                    pageMoku.AddContents(info.Title, i);
                 i++;
             }
 
@@ -596,8 +592,8 @@ namespace Zenbedex.Silverlight.MyPageViewer
             // the parent's width as its height.
             if (isAngle90 == true)
             {
-                this.LayoutRoot.Width = (double)((Grid)LayoutRoot).Parent.GetValue(Grid.ActualHeightProperty);
-                this.LayoutRoot.Height = (double)((Grid)LayoutRoot).Parent.GetValue(Grid.ActualWidthProperty);
+                this.LayoutRoot.Width = (double)LayoutRoot.Parent.GetValue(Grid.ActualHeightProperty);
+                this.LayoutRoot.Height = (double)LayoutRoot.Parent.GetValue(Grid.ActualWidthProperty);
             }
         }
 
