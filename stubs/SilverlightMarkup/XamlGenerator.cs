@@ -2,6 +2,7 @@
 // what the Silverlight build emits into obj/: the partial class with a field per x:Name (its type
 // resolved from the tag) and InitializeComponent(), which calls Application.LoadComponent with
 // "/<assembly>;component/<file>.xaml" and then FindName for each field.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -25,7 +26,7 @@ namespace SilverlightMarkup
         {
             var files = context.AdditionalTextsProvider
                 .Where(file => file.Path.EndsWith(".xaml"))
-                .Select((file, token) => new KeyValuePair(Path.GetFileName(file.Path), file.GetText(token)?.ToString()));
+                .Select((file, token) => new KeyValuePair<string, string>(Path.GetFileName(file.Path), file.GetText(token)?.ToString()));
             context.RegisterSourceOutput(files.Combine(context.CompilationProvider), (output, pair) =>
             {
                 string source = Generate(pair.Left.Key, pair.Left.Value, pair.Right);
@@ -101,19 +102,6 @@ namespace {className.Substring(0, dot)}
                 }
             }
             return "global::System.Object";
-        }
-
-        private struct KeyValuePair
-        {
-            public KeyValuePair(string key, string value)
-            {
-                this.Key = key;
-                this.Value = value;
-            }
-
-            public string Key { get; }
-
-            public string Value { get; }
         }
     }
 }
