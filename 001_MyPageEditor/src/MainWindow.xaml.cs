@@ -907,7 +907,7 @@ namespace MyPageEditor
         }
 
         /// <summary>
-        /// ページページリストのページ番号を再設定する
+        /// ページリストのページ番号を再設定する
         /// </summary>
         private void ResetPageNo()
         {
