@@ -129,8 +129,8 @@ namespace Zenbedex.Silverlight.MyPageViewer
                 // order by PageNo fixes both the page order and the indices used by the table of
                 // contents.
                 IEnumerable<BookPageInfo> pages = from doc in document.Descendants("PageListTable")
-                                                     orderby (int)doc.Element("PageNo")
-                                                     select new BookPageInfo
+                                                  orderby (int)doc.Element("PageNo")
+                                                  select new BookPageInfo
                             {
                                 PageNo = (int)doc.Element("PageNo"),
                                 PagePath = (string)doc.Element("PagePath"),
